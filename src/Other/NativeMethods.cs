@@ -31,6 +31,15 @@ namespace TrayBox.Other
         public Guid guidItem;
     }
 
+    /// <summary>
+    /// Same layout as the Win32 POINT, so GetCursorPos can fill it.
+    /// </summary>
+    public struct Point
+    {
+        public int x;
+        public int y;
+    }
+
     public struct RECT
     {
         public int left;
