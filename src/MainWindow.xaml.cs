@@ -644,6 +644,7 @@ namespace TrayBox
             mi_exit.Click += MiExit_Click;
 
             System.Windows.Forms.ContextMenu cm = new System.Windows.Forms.ContextMenu();
+            cm.MenuItems.Add(mi_set);
             cm.MenuItems.Add(mi_openall);
             cm.MenuItems.Add(mi_exit);
 
