@@ -409,7 +409,7 @@ namespace TrayBox
                 {
                     this.popup.VerticalOffset = r.Top / this.systemDip.YMultiple - this.gridRoot.ActualHeight + 60;
                 }
-                this.popup.HorizontalOffset = r.Left / this.systemDip.XMultiple - this.gridRoot.ActualWidth / 2 + r.Widht / 2;
+                this.popup.HorizontalOffset = r.Left / this.systemDip.XMultiple - this.gridRoot.ActualWidth / 2 + r.Widht / this.systemDip.XMultiple / 2;
             }
             catch
             {
@@ -580,7 +580,7 @@ namespace TrayBox
                 }
 
                 popup.VerticalOffset = r.Top / this.systemDip.YMultiple - this.gridRoot.ActualHeight;
-                popup.HorizontalOffset = r.Left / this.systemDip.XMultiple - this.gridRoot.ActualWidth / 2 + r.Widht / 2;
+                popup.HorizontalOffset = r.Left / this.systemDip.XMultiple - this.gridRoot.ActualWidth / 2 + r.Widht / this.systemDip.XMultiple / 2;
             }
             catch
             {
