@@ -409,7 +409,7 @@ namespace TrayBox
                 {
                     this.popup.VerticalOffset = r.Top / this.systemDip.YMultiple - this.gridRoot.ActualHeight + 60;
                 }
-                this.popup.HorizontalOffset = r.Left / this.systemDip.XMultiple - this.gridRoot.ActualWidth / 2 + r.Widht / this.systemDip.XMultiple / 2;
+                this.popup.HorizontalOffset = r.Left / this.systemDip.XMultiple - this.gridRoot.ActualWidth / 2 + r.Width / this.systemDip.XMultiple / 2;
             }
             catch
             {
@@ -544,7 +544,7 @@ namespace TrayBox
 
                 RG r = PopupLocationHelper.GetIconRect(this.notifyIcon);
 
-                if (p.x <= r.Left || p.x >= r.Left + r.Widht || p.y <= r.Top || p.y >= r.Top + r.Height)
+                if (p.x <= r.Left || p.x >= r.Left + r.Width || p.y <= r.Top || p.y >= r.Top + r.Height)
                 {
                     closePopupTimer.Stop();
 
@@ -580,7 +580,7 @@ namespace TrayBox
                 }
 
                 popup.VerticalOffset = r.Top / this.systemDip.YMultiple - this.gridRoot.ActualHeight;
-                popup.HorizontalOffset = r.Left / this.systemDip.XMultiple - this.gridRoot.ActualWidth / 2 + r.Widht / this.systemDip.XMultiple / 2;
+                popup.HorizontalOffset = r.Left / this.systemDip.XMultiple - this.gridRoot.ActualWidth / 2 + r.Width / this.systemDip.XMultiple / 2;
             }
             catch
             {

@@ -38,7 +38,7 @@ namespace TrayBox.Other
             {
                 Left = rect.left,
                 Top = rect.top,
-                Widht = rect.right - rect.left,
+                Width = rect.right - rect.left,
                 Height = rect.bottom - rect.top
             };
         }
