@@ -38,12 +38,12 @@ namespace TrayBox
         private DispatcherTimer closePopupTimer;
         private DispatcherTimer gridCloseTimer;
         private DispatcherTimer timer;
-        private Dpi systemDip;
+        private Dpi systemDpi;
         /// <summary>
         /// True while the pointer is over the popup grid. While it is set, ClosePopupTimer_Tick
         /// leaves the popup open, and Grid_MouseLeave starts gridCloseTimer only if it was set.
         /// </summary>
-        private bool isMouseInTray = false;
+        private bool isMouseInPopup = false;
         private bool isTransparent = false;
 
         private string browserName = "";
@@ -316,7 +316,7 @@ namespace TrayBox
         {
             // The flag ends true because the click came from inside the popup grid, so the next
             // ClosePopupTimer tick keeps the popup open.
-            this.isMouseInTray = false;
+            this.isMouseInPopup = false;
 
             TextBlock tb = sender as TextBlock;
 
@@ -329,13 +329,13 @@ namespace TrayBox
                 }
             }
 
-            this.isMouseInTray = true;
+            this.isMouseInPopup = true;
 
         }
 
         private void Image_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            this.isMouseInTray = false;
+            this.isMouseInPopup = false;
             Image img = sender as Image;
 
             if (img != null && img.DataContext != null)
@@ -346,7 +346,7 @@ namespace TrayBox
                     this.OpenDataItem(data, OpenDataSender.ClickContent);
                 }
             }
-            this.isMouseInTray = true;
+            this.isMouseInPopup = true;
         }
 
         /// <summary>
@@ -402,14 +402,14 @@ namespace TrayBox
                 // edge. With fewer items it is placed 60 units lower.
                 if (this.DataList.Count >= 5)
                 {
-                    this.popup.VerticalOffset = r.Top / this.systemDip.YMultiple - this.gridRoot.ActualHeight;
+                    this.popup.VerticalOffset = r.Top / this.systemDpi.YMultiple - this.gridRoot.ActualHeight;
 
                 }
                 else
                 {
-                    this.popup.VerticalOffset = r.Top / this.systemDip.YMultiple - this.gridRoot.ActualHeight + 60;
+                    this.popup.VerticalOffset = r.Top / this.systemDpi.YMultiple - this.gridRoot.ActualHeight + 60;
                 }
-                this.popup.HorizontalOffset = r.Left / this.systemDip.XMultiple - this.gridRoot.ActualWidth / 2 + r.Width / this.systemDip.XMultiple / 2;
+                this.popup.HorizontalOffset = r.Left / this.systemDpi.XMultiple - this.gridRoot.ActualWidth / 2 + r.Width / this.systemDpi.XMultiple / 2;
             }
             catch
             {
@@ -503,12 +503,12 @@ namespace TrayBox
         private void Grid_MouseLeave(object sender, MouseEventArgs e)
         {
             // Only a leave that follows an enter starts the one-second close.
-            if (this.isMouseInTray)
+            if (this.isMouseInPopup)
             {
                 this.gridCloseTimer.Start();
             }
 
-            this.isMouseInTray = false;
+            this.isMouseInPopup = false;
 
         }
 
@@ -516,7 +516,7 @@ namespace TrayBox
         {
             // Re-entering within that second cancels the pending close.
             this.gridCloseTimer.Stop();
-            this.isMouseInTray = true;
+            this.isMouseInPopup = true;
         }
 
         private void GridCloseTimer_Tick(object sender, EventArgs e)
@@ -548,7 +548,7 @@ namespace TrayBox
                 {
                     closePopupTimer.Stop();
 
-                    if (!this.isMouseInTray)
+                    if (!this.isMouseInPopup)
                     {
                         this.popup.IsOpen = false;
                     }
@@ -579,8 +579,8 @@ namespace TrayBox
                     this.closePopupTimer.Start();
                 }
 
-                popup.VerticalOffset = r.Top / this.systemDip.YMultiple - this.gridRoot.ActualHeight;
-                popup.HorizontalOffset = r.Left / this.systemDip.XMultiple - this.gridRoot.ActualWidth / 2 + r.Width / this.systemDip.XMultiple / 2;
+                popup.VerticalOffset = r.Top / this.systemDpi.YMultiple - this.gridRoot.ActualHeight;
+                popup.HorizontalOffset = r.Left / this.systemDpi.XMultiple - this.gridRoot.ActualWidth / 2 + r.Width / this.systemDpi.XMultiple / 2;
             }
             catch
             {
@@ -775,7 +775,7 @@ namespace TrayBox
             // Defaults to 96 DPI with a multiple of 1, kept if there is no source or anything
             // throws. The multiple is DPI / 96: at 150% scaling M11 is 1.5, so DpiX is 144 and
             // XMultiple is 1.5.
-            systemDip = new Dpi(96, 96, 1, 1);
+            systemDpi = new Dpi(96, 96, 1, 1);
 
             try
             {
@@ -792,7 +792,7 @@ namespace TrayBox
                     DpiY = 96 * source.CompositionTarget.TransformToDevice.M22;
                 }
 
-                systemDip = new Dpi(DpiX, DpiY, DpiX / DpiXMultiple, DpiY / DpiYMultiple);
+                systemDpi = new Dpi(DpiX, DpiY, DpiX / DpiXMultiple, DpiY / DpiYMultiple);
 
 
             }
