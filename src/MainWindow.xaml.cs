@@ -211,23 +211,23 @@ namespace TrayBox
         private void NUrl(AseData data)
         {
             // Makes at most three attempts. Every failed attempt, whatever the cause, increments
-            // count_ and reports SLB_K0111 with its attempt number; an Id of -1 is sent as an
-            // empty StrategyID. After the loop count_ is 0 after a first-try success, 2 after
+            // count and reports SLB_K0111 with its attempt number; an Id of -1 is sent as an
+            // empty StrategyID. After the loop count is 0 after a first-try success, 2 after
             // success on the third try, and 3 when all attempts failed.
-            int count_ = 0;
+            int count = 0;
 
-            while (count_ < 3)
+            while (count < 3)
             {
                 var s = new HttpHelper().Http(data.NUrl, "GET");
 
                 if (s == null)
                 {
-                    count_++;
-                    Dictionary<string, string> dic_ = LudpHelper.Instance.GetBaseDic();
-                    dic_.Add("Error", $"result null; count={count_}");
-                    dic_.Add("Model", "TrayBox");
-                    dic_.Add("StrategyID", data.Id == -1 ? "" : data.Id.ToString());
-                    LudpHelper.Instance.TrackEvent("SLB_K0111", dic_, "", "SLBStrategy");
+                    count++;
+                    Dictionary<string, string> dic = LudpHelper.Instance.GetBaseDic();
+                    dic.Add("Error", $"result null; count={count}");
+                    dic.Add("Model", "TrayBox");
+                    dic.Add("StrategyID", data.Id == -1 ? "" : data.Id.ToString());
+                    LudpHelper.Instance.TrackEvent("SLB_K0111", dic, "", "SLBStrategy");
 
                     continue;
                 }
@@ -235,12 +235,12 @@ namespace TrayBox
                 NUrlResult result = Json.ConvertFromJson<NUrlResult>(s);
                 if (result == null)
                 {
-                    count_++;
-                    Dictionary<string, string> dic_ = LudpHelper.Instance.GetBaseDic();
-                    dic_.Add("Error", $"result parsing failed; count={count_}; json={s}");
-                    dic_.Add("Model", "TrayBox");
-                    dic_.Add("StrategyID", data.Id == -1 ? "" : data.Id.ToString());
-                    LudpHelper.Instance.TrackEvent("SLB_K0111", dic_, "", "SLBStrategy");
+                    count++;
+                    Dictionary<string, string> dic = LudpHelper.Instance.GetBaseDic();
+                    dic.Add("Error", $"result parsing failed; count={count}; json={s}");
+                    dic.Add("Model", "TrayBox");
+                    dic.Add("StrategyID", data.Id == -1 ? "" : data.Id.ToString());
+                    LudpHelper.Instance.TrackEvent("SLB_K0111", dic, "", "SLBStrategy");
 
                     continue;
                 }
@@ -255,27 +255,27 @@ namespace TrayBox
                 else if (result.code == 898989 && result.data == false)
                 {
                     //小范围错误 重试三次
-                    count_++;
+                    count++;
 
 
-                    Dictionary<string, string> dic_ = LudpHelper.Instance.GetBaseDic();
-                    dic_.Add("Error", $"runtime error: ${result.message}; count={count_}");
-                    dic_.Add("Model", "TrayBox");
-                    dic_.Add("StrategyID", data.Id == -1 ? "" : data.Id.ToString());
-                    LudpHelper.Instance.TrackEvent("SLB_K0111", dic_, "", "SLBStrategy");
+                    Dictionary<string, string> dic = LudpHelper.Instance.GetBaseDic();
+                    dic.Add("Error", $"runtime error: ${result.message}; count={count}");
+                    dic.Add("Model", "TrayBox");
+                    dic.Add("StrategyID", data.Id == -1 ? "" : data.Id.ToString());
+                    LudpHelper.Instance.TrackEvent("SLB_K0111", dic, "", "SLBStrategy");
 
                     continue;
                 }
                 else
                 {
                     //其他错误 重试三次
-                    count_++;
+                    count++;
 
-                    Dictionary<string, string> dic_ = LudpHelper.Instance.GetBaseDic();
-                    dic_.Add("Error", $"code failed; count={count_}; json={s}");
-                    dic_.Add("Model", "TrayBox");
-                    dic_.Add("StrategyID", data.Id == -1 ? "" : data.Id.ToString());
-                    LudpHelper.Instance.TrackEvent("SLB_K0111", dic_, "", "SLBStrategy");
+                    Dictionary<string, string> dic = LudpHelper.Instance.GetBaseDic();
+                    dic.Add("Error", $"code failed; count={count}; json={s}");
+                    dic.Add("Model", "TrayBox");
+                    dic.Add("StrategyID", data.Id == -1 ? "" : data.Id.ToString());
+                    LudpHelper.Instance.TrackEvent("SLB_K0111", dic, "", "SLBStrategy");
 
                     continue;
                 }
@@ -284,7 +284,7 @@ namespace TrayBox
             }
 
 
-            LogHelper.Log($"ASE曝光回调，NUrl：{data.Url}, retry_count: {count_}", LogSourceType.Message);
+            LogHelper.Log($"ASE曝光回调，NUrl：{data.Url}, retry_count: {count}", LogSourceType.Message);
         }
 
         /// <summary>
