@@ -362,7 +362,7 @@ namespace TrayBox
             {
                 // The URL goes through QuoteArgument so that spaces or quotes in it stay one
                 // argument. --from is appended unquoted.
-                string arguments = QuoteArgument("--url=" + data.Url) + $" --from={ "TrayBox" }";
+                string arguments = QuoteArgument("--url=" + data.Url) + " --from=TrayBox";
 
                 //埋点
                 Dictionary<string, string> dic = LudpHelper.Instance.GetBaseDic();
@@ -687,7 +687,7 @@ namespace TrayBox
             try
             {
                 string url = "slbrowser://settings/settings-advanced";
-                string arguments = $"--url={ url } --from={ "TrayBox" }";
+                string arguments = $"--url={url} --from=TrayBox";
 
                 //埋点
                 Dictionary<string, string> dic = LudpHelper.Instance.GetBaseDic();
@@ -699,7 +699,7 @@ namespace TrayBox
             }
             catch (Exception ex)
             {
-                LogHelper.Log($"使用浏览器打开链接失败（设置）：{ex.Message}\n\tUrl:{ "slbrowser://settings/settings-advanced" }", LogSourceType.Error);
+                LogHelper.Log($"使用浏览器打开链接失败（设置）：{ex.Message}\n\tUrl:slbrowser://settings/settings-advanced", LogSourceType.Error);
             }
         }
 
@@ -781,8 +781,6 @@ namespace TrayBox
             {
                 PresentationSource source = PresentationSource.FromVisual(visual);
 
-                double DpiXMultiple = 96;
-                double DpiYMultiple = 96;
                 double DpiX = 96;
                 double DpiY = 96;
 
@@ -792,7 +790,7 @@ namespace TrayBox
                     DpiY = 96 * source.CompositionTarget.TransformToDevice.M22;
                 }
 
-                systemDpi = new Dpi(DpiX, DpiY, DpiX / DpiXMultiple, DpiY / DpiYMultiple);
+                systemDpi = new Dpi(DpiX, DpiY, DpiX / 96, DpiY / 96);
 
 
             }
